@@ -1,0 +1,39 @@
+using UnityEngine;
+using DALLERO.Traffic.Road;
+
+namespace DALLERO.Traffic.AI
+{
+    /// <summary>
+    /// 手动控制对象的状态
+    /// </summary>
+    public class PedeState : AIState
+    {
+        public float height;
+
+        public enum PedeAnimation {
+            Idle,
+            Walk,
+        }
+
+        public enum Ladder
+        {
+            None,
+            UpLadder,
+            DownLadder,
+        }
+
+        public PedeAnimation ani;
+        public Ladder ladder;
+
+        /// <summary>
+        /// Copies base state plus height and animation. The ladder value is not copied.
+        /// </summary>
+        public void SetState(PedeState state)
+        {
+            base.SetState(state);
+            height = state.height;
+            ani = state.ani;
+        }
+          
+    }
+}

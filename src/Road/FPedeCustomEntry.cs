@@ -1,0 +1,15 @@
+using System;
+using UnityEngine;
+
+namespace DALLERO.Traffic.Road
+{
+    /// <summary>
+    /// Subtype of FEntry for custom pedestrian entries. It adds no data.
+    /// </summary>
+    [System.Serializable]
+    internal sealed class FPedeCustomEntry : FEntry
+    {
+
+
+    }
+}

@@ -1,0 +1,12 @@
+namespace DALLERO.Traffic.Road
+{
+	public enum TurnForward
+	{
+		none,
+		leftTurn,
+		rightTurn,
+		leftBack,
+		rightBack
+	}
+
+}
