@@ -12,6 +12,6 @@ namespace DALLERO.Traffic {
 
         [SerializeField]
         [HideInInspector]
-        private FGraphData m_data = null;
+        private FGraphData m_data = new FGraphData();
     }
 }

@@ -21,6 +21,12 @@ namespace DALLERO.Traffic.Road
         [UnityEngine.SerializeField]
         private Quaternion m_forward;
 
+        [UnityEngine.SerializeField]
+        private int m_index;
+
+        [UnityEngine.SerializeField]
+        private int m_splineIndex;
+
         #region Properties FIEntry
         public UnityEngine.Vector3 position
         {
@@ -41,5 +47,23 @@ namespace DALLERO.Traffic.Road
             set { m_laneInstanceID = value; }
         }
         #endregion
+
+        /// <summary>
+        /// Number of the entry in creation order, set when the map is baked.
+        /// </summary>
+        public int index
+        {
+            get { return m_index; }
+            set { m_index = value; }
+        }
+
+        /// <summary>
+        /// Game point of its lane that the entry stands on.
+        /// </summary>
+        public int splineIndex
+        {
+            get { return m_splineIndex; }
+            set { m_splineIndex = value; }
+        }
     }
 }

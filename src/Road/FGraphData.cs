@@ -570,6 +570,7 @@ namespace DALLERO.Traffic.Road
 		}
 		
 		public void Invalidate() {
+			isValide = false;
 		}
 
 		public FIRoadObject GetObjectByID(int ID) {
