@@ -114,9 +114,9 @@ namespace DALLERO.Traffic
                     float end = Vector3.Distance(simulateVehicleState.position, lane.spline.GetEnd());
                     float needSpeed = lane.maxSpeed - 5;
                     if (connector.turn == TurnForward.leftBack || connector.turn == TurnForward.rightBack)
-                        needSpeed = 5;
+                        needSpeed = FSimulator.m_connectorMaxSpeed[0];
                     if (connector.turn == TurnForward.leftTurn || connector.turn == TurnForward.rightTurn)
-                        needSpeed = 25;
+                        needSpeed = FSimulator.m_connectorMaxSpeed[1];
                     if (connector.trafficLight)
                     {
                         needSpeed = Mathf.Min(needSpeed, 40);
@@ -352,7 +352,7 @@ namespace DALLERO.Traffic
                 }
                 // During a lane change the car also blocks the lane it came from: a left move
                 // claims laneRight and a right move claims laneLeft, within its length plus 2. The
-                // signal counters run down in seconds and end the change.
+                // signal counters run down in seconds, and the change ends when both have run out.
                 if (path is FIVehicleLane && simulateVehicleState.isTurnChannel)
                 {
                     if (simulateVehicleState.leftSingle > 0)
@@ -360,9 +360,7 @@ namespace DALLERO.Traffic
                     if (simulateVehicleState.rightSingle > 0)
                         simulateVehicleState.rightSingle -= Time.deltaTime;
 
-                    if (simulateVehicleState.leftSingle <= 0)
-                        simulateVehicleState.isTurnChannel = false;
-                    if (simulateVehicleState.rightSingle <= 0)
+                    if (simulateVehicleState.leftSingle <= 0 && simulateVehicleState.rightSingle <= 0)
                         simulateVehicleState.isTurnChannel = false;
 
                     FIVehicleLane lane = path as FIVehicleLane;
@@ -946,9 +944,9 @@ namespace DALLERO.Traffic
                 FPathLine path2 = m_nextRoad as FPathLine;
                 if (path2.m_stagnations.Count > 0)
                 {
-                    // On the next road the scan runs from the highest key down, so it yields the
-                    // farthest vehicle there, not the nearest.
-                    for (int i = path2.m_stagnations.Count - 1; i >= 0; i--)
+                    // On the next road the scan runs from the lowest key up, so it yields the
+                    // nearest vehicle there.
+                    for (int i = 0; i < path2.m_stagnations.Count; i++)
                     {
                         AIStagnation tt = path2.m_stagnations.Values[i];
                         if (tt.simultate is FSimulateVehicle)

@@ -44,6 +44,9 @@ namespace Traffic.Tests
             Assert.Equal(V(0, 12), c.spline.GetGamePoint(c.spline.pointCountGame - 1));
             Assert.True(c.isNext(b) && c.isPrev(a) && a.isNext(c) && b.isPrev(c));
 
+            Vector3[] points = a.spline.GetPoints();
+            points[0] = V(9, 9);
+            Assert.Equal(V(0, 0), a.spline.GetStart());
             a.Add(0, V(0, 5));
             Assert.Equal(V(0, 5), a.spline.GetPoint(1));
             a.Remove(1);

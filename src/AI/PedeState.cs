@@ -26,13 +26,14 @@ namespace DALLERO.Traffic.AI
         public Ladder ladder;
 
         /// <summary>
-        /// Copies base state plus height and animation. The ladder value is not copied.
+        /// Copies base state plus height, animation and ladder.
         /// </summary>
         public void SetState(PedeState state)
         {
             base.SetState(state);
             height = state.height;
             ani = state.ani;
+            ladder = state.ladder;
         }
           
     }

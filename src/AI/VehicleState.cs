@@ -44,7 +44,7 @@ namespace DALLERO.Traffic.AI
 
         /// <summary>
         /// Copies base state plus the control inputs and signals. isReverse, isTurnChannel,
-        /// isJayWalking, steer and weight are not copied.
+        /// isJayWalking and weight are not copied.
         /// </summary>
         public void SetState(VehicleState state) {
             base.SetState(state);
@@ -55,6 +55,7 @@ namespace DALLERO.Traffic.AI
             leftSingle = state.leftSingle;
             rightSingle = state.rightSingle;
             speed = state.speed;
+            steer = state.steer;
         }
     }
 }

@@ -132,7 +132,7 @@ namespace DALLERO.Traffic.Road
         {
             UnityEngine.Vector3[] res = new UnityEngine.Vector3[m_editpoints.Length];
             m_editpoints.CopyTo(res, 0);
-            return  m_editpoints;
+            return  res;
         }
 
         public UnityEngine.Vector3[] GetGamePoints()
