@@ -243,7 +243,8 @@ namespace Traffic.Tests
         }
 
         /// <summary>
-        /// Two lanes side by side, the right one the left's laneRight, and a standing car ahead.
+        /// Two lanes side by side, the right one the left's laneRight, the left one turning onto a
+        /// third past a light.
         /// </summary>
         static Scene TwoLanes(out FIVehicleLane left, out FIVehicleLane right)
         {
@@ -254,6 +255,7 @@ namespace Traffic.Tests
                 b = g.CreateVehicleLane(V(3.5f, 0), V(3.5f, 200));
                 a.laneRight = b;
                 b.laneLeft = a;
+                Scene.Join(g, a, g.CreateVehicleLane(V(14, 220), V(60, 220)), V(0, 200), V(0, 210), V(6, 218), V(14, 220));
             });
             left = a;
             right = b;
@@ -330,6 +332,12 @@ namespace Traffic.Tests
                 scene.Step();
                 Assert.False(state.isTurnChannel);
                 Assert.Same(right, state.road);
+
+                Assert.False(state.isJayWalking);
+                car.position = V(6, 218);
+                scene.Step();
+                Assert.True(state.isJayWalking);
+                Assert.Same(left.nextConnectors[0], state.road);
             }
         }
 

@@ -32,25 +32,21 @@ namespace DALLERO.Traffic.Road
         public Vector3 st
         {
             get { return m_st; }
-            set { m_st = value; }
         }
 
         public Vector3 en
         {
             get { return m_en; }
-            set { m_en = value; }
         }
 
         public Vector3 ctrl1
         {
             get { return m_ctrl1; }
-            set { m_ctrl1 = value; }
         }
 
         public Vector3 ctrl2
         {
             get { return m_ctrl2; }
-            set { m_ctrl2 = value; }
         }
     }
 }

@@ -35,7 +35,7 @@ namespace UnityEngine
         public float b;
         public float a;
 
-        public Color(float r, float g, float b, float a)
+        Color(float r, float g, float b, float a)
         {
             this.r = r;
             this.g = g;
