@@ -107,9 +107,10 @@ namespace Example
                 if (car.ended)
                     continue;
                 cars++;
-                foreach (FIVehicleConnector connector in scene.graph.GetVehicleLane(0).nextConnectors)
+                for (int i = 0; i < scene.graph.vehicleConnectorCount; i++)
                 {
-                    if (connector.trafficSelect && car.speed < 0.5f && Vector3.Distance(car.position, connector.spline.GetStart()) < 12f)
+                    FIVehicleConnector connector = scene.graph.GetVehicleConnector(i);
+                    if (scene.light.ContainsConnector(connector) && connector.trafficSelect && car.speed < 0.5f && Vector3.Distance(car.position, connector.spline.GetStart()) < 12f)
                     {
                         waiting++;
                         break;
