@@ -40,7 +40,7 @@ namespace DALLERO.Traffic
 		/// <summary>
 		/// Type of lamps. It could be red, green or yellow.
 		/// </summary>
-		public GameObject[] lamps;
+		public GameObject[] lamps = new GameObject[0];
 
 		/// <summary>
 		/// State of traffic light.

@@ -436,6 +436,26 @@ namespace Traffic.Tests
                 Assert.Equal(new[] { TrafficState.RedToGreenYellow, TrafficState.Green, TrafficState.GreenToRedYellow, TrafficState.Red, TrafficState.RedToGreenYellow, TrafficState.Green }, stages);
                 Assert.Equal(new[] { 20, 3, 20, 3 }, steps.GetRange(1, 4).ConvertAll(n => (int)Math.Round(n * Time.deltaTime)));
 
+                for (int round = 0; round < 2; round++)
+                {
+                    light.isControl = true;
+                    light.SetState(TrafficState.Red);
+                    scene.Run(2);
+                    Assert.Equal(TrafficState.Red, light.activeStageType);
+                    Assert.True(turn.trafficSelect);
+                    light.isControl = false;
+                    Stage held = light.activeStage;
+                    System.Collections.Generic.HashSet<TrafficState> cycled = new System.Collections.Generic.HashSet<TrafficState>();
+                    for (int i = 0; i < 50 * 25; i++)
+                    {
+                        scene.Step();
+                        cycled.Add(light.activeStageType);
+                        Assert.Equal(light.activeStageType != TrafficState.Green, turn.trafficSelect);
+                    }
+                    Assert.NotSame(held, light.activeStage);
+                    Assert.True(cycled.Count > 1);
+                }
+
                 light.isControl = true;
                 light.SetState(TrafficState.Red);
                 scene.Run(2);
