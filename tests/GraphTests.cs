@@ -5,6 +5,7 @@ using DALLERO.Traffic.AI;
 using DALLERO.Traffic.Road;
 using UnityEngine;
 using Xunit;
+using static Example.Scene;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -18,11 +19,6 @@ namespace Traffic.Tests
         static FIGraphData NewGraph()
         {
             return ScriptableObject.CreateInstance<FGraphDataHolder>().data;
-        }
-
-        static Vector3 V(float x, float z)
-        {
-            return new Vector3(x, 0, z);
         }
 
         [Fact]

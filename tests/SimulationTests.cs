@@ -6,6 +6,7 @@ using DALLERO.Traffic.Road;
 using Example;
 using UnityEngine;
 using Xunit;
+using static Example.Scene;
 
 namespace Traffic.Tests
 {
@@ -14,11 +15,6 @@ namespace Traffic.Tests
     /// </summary>
     public class SimulationTests
     {
-        static Vector3 V(float x, float z)
-        {
-            return Scene.V(x, z);
-        }
-
         /// <summary>
         /// Builds and bakes a map, then opens the example's scene on it.
         /// </summary>
