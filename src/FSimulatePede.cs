@@ -374,8 +374,8 @@ namespace DALLERO.Traffic
             foreach (FSimulatePede pede in FSimulator.Instance.GetSimulatePedes())
             {
                 // The comparison is strict, so a walker exactly at the given distance is left out.
-                // With a positive distance, this walker itself is included.
-                if (distance > Vector3.Distance(pede.simulateState.position, this.simulateState.position)) list.Add(pede.simulatePede);
+                // This walker itself is left out too.
+                if (pede != this && distance > Vector3.Distance(pede.simulateState.position, this.simulateState.position)) list.Add(pede.simulatePede);
             }
             return list.ToArray();
         }

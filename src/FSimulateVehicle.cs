@@ -437,12 +437,15 @@ namespace DALLERO.Traffic
                         if (simulateVehicleState.isTurnChannel)
                         {
                             FIVehicleLane laneN = m_road as FIVehicleLane;
+                            path = laneN;
                             pathPosition = laneN.GetNearst(simulateState.position, out pathDistance, out simulateIndex);
 
                             if (laneN.nextConnectors.Length > 0)
                             {
                                 m_nextRoad = laneN.nextConnectors[0];
                             }
+                            else
+                                m_nextRoad = null;
                         }
                     }
 
@@ -1047,10 +1050,10 @@ namespace DALLERO.Traffic
         {
             List<FIVehicle> vehicles = new List<FIVehicle>();
 
-            // The distance test includes this vehicle itself whenever distance is positive.
+            // This vehicle itself is left out, as in GetNearVehiclesByRoad.
             foreach (FSimulateVehicle f in FSimulator.Instance.GetSimulateVehicles())
             {
-                if (distance > Vector3.Distance(f.simulateState.position, simulateState.position))
+                if (f != this && distance > Vector3.Distance(f.simulateState.position, simulateState.position))
                     vehicles.Add(f.simulateVehicle);
             }
 

@@ -159,7 +159,11 @@ namespace DALLERO.Traffic {
         /// 获取行人状态
         /// </summary>
         public PedeState GetPedeState(FIPede pede) {
-            return GetSimulatePede(pede).simulatePedeState;
+            FSimulatePede m_simulatePede = GetSimulatePede(pede);
+            if (m_simulatePede != null)
+                return m_simulatePede.simulatePedeState;
+            else
+                return null;
         }
 
 
@@ -185,9 +189,9 @@ namespace DALLERO.Traffic {
 
 
         public bool isSameRoad(FIPede pede, FIPede another) {
-            FIRoadObject road = GetSimulatePede(pede).road;
-            FIRoadObject anotherRoad = GetSimulatePede(another).road;
-            return road == anotherRoad;
+            FSimulatePede sim = GetSimulatePede(pede);
+            FSimulatePede anotherSim = GetSimulatePede(another);
+            return sim != null && anotherSim != null && sim.road == anotherSim.road;
         }
         #endregion
 
@@ -313,9 +317,9 @@ namespace DALLERO.Traffic {
 
 
         public bool isSameRoad(FIVehicle vehicle, FIVehicle another) {
-            FIRoadObject road = GetSimulateVehicle(vehicle).road;
-            FIRoadObject anotherRoad = GetSimulateVehicle(another).road;
-            return road == anotherRoad;
+            FSimulateVehicle sim = GetSimulateVehicle(vehicle);
+            FSimulateVehicle anotherSim = GetSimulateVehicle(another);
+            return sim != null && anotherSim != null && sim.road == anotherSim.road;
         }
         #endregion
 

@@ -116,8 +116,10 @@ namespace DALLERO.Traffic
 				simulator.RemoveTrafficLight (this);
 			}
 			
-			foreach (var connector in m_connectors)
+			foreach (var connector in m_connectors) {
 				connector.trafficSelect = false;
+				connector.trafficLight = false;
+			}
 		}
 
 		[HideInInspector]

@@ -316,12 +316,15 @@ namespace Traffic.Tests
                 Assert.True(state.isReverse);
                 Assert.False(state.isTurnChannel);
 
+                Car behind = scene.AddCar(V(0, 40), Vector3.forward);
+                behind.isControl = true;
                 car.forward = Vector3.forward;
                 car.position = V(3.2f, 60);
                 scene.Step();
                 Assert.False(state.isReverse);
                 Assert.True(state.isTurnChannel);
                 Assert.Equal(4f, state.rightSingle);
+                Assert.Null(scene.simulator.GetPrevVehicle(behind));
                 Assert.True(scene.simulator.isSameRoad(car, scene.AddCar(V(3.5f, 100), Vector3.forward)));
 
                 car.position = V(40, 60);
@@ -366,9 +369,10 @@ namespace Traffic.Tests
                 Assert.Null(sim.GetVehicleState(gone));
                 Assert.Equal(new FIVehicle[] { c0 }, sim.GetNearVehicles(c1));
                 Assert.Empty(sim.GetNearVehicles(gone));
-                Assert.Equal(new FIVehicle[] { c1, c2 }, sim.GetNearVehiclesByDistance(c1, 16));
+                Assert.Equal(new FIVehicle[] { c2 }, sim.GetNearVehiclesByDistance(c1, 16));
                 Assert.True(sim.isSameRoad(c0, c1));
                 Assert.False(sim.isSameRoad(c1, c2));
+                Assert.False(sim.isSameRoad(c0, gone));
                 Assert.False(sim.CanGameEntry(V(0, 50), 6));
                 Assert.True(sim.CanGameEntry(V(0, 90), 6));
             }
@@ -514,10 +518,14 @@ namespace Traffic.Tests
                 Assert.Null(sim.GetNextPede(back));
                 Assert.Equal(V(0, 5), sim.GetPedeState(middle).position);
                 Assert.Equal(new FIPede[] { back, front, far }, sim.GetNearPedes(middle));
-                Assert.Equal(3, sim.GetNearPedesByDistance(middle, 3.5f).Length);
-                Assert.Equal(new FIPede[] { middle }, sim.GetNearPedesByDistance(middle, 2));
+                Assert.Equal(new FIPede[] { back, front }, sim.GetNearPedesByDistance(middle, 3.5f));
+                Assert.Empty(sim.GetNearPedesByDistance(middle, 2));
                 Assert.True(sim.isSameRoad(back, front));
                 Assert.False(sim.isSameRoad(back, far));
+
+                sim.RemoveTrafficPede(front);
+                Assert.Null(sim.GetPedeState(front));
+                Assert.False(sim.isSameRoad(back, front));
             }
         }
     }
