@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using DALLERO.Traffic;
 using DALLERO.Traffic.AI;
@@ -47,6 +48,12 @@ namespace Traffic.Tests
             Assert.Equal(V(0, 5), a.spline.GetPoint(1));
             a.Remove(1);
             Assert.Equal(2, a.spline.pointCount);
+            FIPedeLane dot = g.CreateLane(V(5, 0));
+            Assert.Equal(new[] { V(5, 0) }, dot.spline.GetGamePoints());
+            dot.Add(0, V(5, 0.3f));
+            Assert.Equal(new[] { V(5, 0), V(5, 0.3f) }, dot.spline.GetGamePoints());
+            Assert.Equal(0.3f, dot.spline.length, 4);
+            g.RemoveLane(2);
             g.RevertLane(0);
             Assert.Equal(V(0, 10), a.spline.GetStart());
 
@@ -281,7 +288,7 @@ namespace Traffic.Tests
         public void XmlRoundTripKeepsTheMap()
         {
             FIGraphData g = NewGraph();
-            g.roadMask = 1;
+            g.roadMask = -1;
             FIPedeLane a = g.CreateLane(V(0, 0), V(0, 20));
             FIPedeLane b = g.CreateLane(V(0, 22), V(0, 40));
             FIPedeConnector pc = g.CreateConnector(V(0, 20), V(0, 22));
@@ -290,10 +297,10 @@ namespace Traffic.Tests
             a.AddNextConnector(pc);
             b.AddPrevConnector(pc);
             pc.bezierHandle = new FBezier(V(0, 20), V(0, 22), V(1, 20), V(1, 22));
-            FIVehicleLane r = g.CreateVehicleLane(V(10, 0), V(10, 40));
+            FIVehicleLane r = g.CreateVehicleLane(V(10.5f, 0), V(10.5f, 40));
             FIVehicleLane l = g.CreateVehicleLane(V(13, 0), V(13, 40));
             r.laneLeft = l;
-            r.Width = 3;
+            r.Width = 3.5f;
             r.maxSpeed = 40;
             r.instanceName = "road";
             FIVehicleConnector vc = g.CreateVehicleConnector(V(10, 40), V(10, 44), V(14, 48));
@@ -305,22 +312,25 @@ namespace Traffic.Tests
             g.Validate();
             g.Finalization(new FProgress());
             string file = Path.GetTempFileName();
+            CultureInfo culture = CultureInfo.CurrentCulture;
             try
             {
                 FProgress progress = new FProgress();
+                CultureInfo.CurrentCulture = new CultureInfo("sv-SE");
                 g.SaveXml(file, progress);
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
                 Assert.Equal(1f, progress.progress);
 
                 FIGraphData h = NewGraph();
                 h.LoadXml(file, progress);
                 Assert.False(progress.enable);
-                Assert.Equal(1, h.roadMask.value);
+                Assert.Equal(-1, h.roadMask.value);
                 Assert.Equal(new[] { 2, 1, g.pedeEntryCount, 1 }, new[] { h.pedeLaneCount, h.pedeConnectorCount, h.pedeEntryCount, h.pedeCustomEntryCount });
                 Assert.Equal(new[] { 2, 1, g.vehicleEntryCount, 1 }, new[] { h.vehicleLaneCount, h.vehicleConnectorCount, h.vehicleEntryCount, h.vehicleCustomEntryCount });
                 FIVehicleLane r2 = h.GetObjectByName("road") as FIVehicleLane;
                 Assert.Equal(r.instanceID, r2.instanceID);
                 Assert.Equal(r.spline.GetPoints(), r2.spline.GetPoints());
-                Assert.Equal(3f, r2.Width);
+                Assert.Equal(3.5f, r2.Width);
                 Assert.Equal(40f, r2.maxSpeed);
                 Assert.Same(h.GetVehicleLane(1), r2.laneLeft);
                 FIVehicleConnector vc2 = r2.nextConnectors[0];
@@ -343,6 +353,7 @@ namespace Traffic.Tests
             }
             finally
             {
+                CultureInfo.CurrentCulture = culture;
                 File.Delete(file);
             }
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 
 namespace DALLERO.Traffic.Road
 {
@@ -60,7 +61,7 @@ namespace DALLERO.Traffic.Road
 			root.AppendChild(version);
 
 			XmlElement roadMask = document.CreateElement("RoadMask");
-			roadMask.InnerText = this.roadMask.value.ToString();
+			roadMask.InnerText = this.roadMask.value.ToString(CultureInfo.InvariantCulture);
 			root.AppendChild(roadMask);
 			buildProgress.progress = 0.1f;
 		
@@ -167,7 +168,7 @@ namespace DALLERO.Traffic.Road
 			// graph and validates, leaving it empty.
 			if(version.InnerText == "1.0.0.4") {
 				XmlNode roadMask = root.SelectSingleNode("RoadMask");
-				m_roadMask.value = int.Parse(roadMask.InnerText);
+				m_roadMask.value = int.Parse(roadMask.InnerText, CultureInfo.InvariantCulture);
 				LoadXMLPede(root,buildProgress);
 				LoadXMLVehicle(root,buildProgress);
 			}

@@ -178,13 +178,14 @@ namespace DALLERO.Traffic.Road
 
         /// <summary>
         /// One game point per 0.5 units of edit-polyline length, plus the end point. Example: a
-        /// length of 10 gives c = 20 and 21 points, with t stepping by 0.05.
+        /// length of 10 gives c = 20 and 21 points, with t stepping by 0.05. Edit points under 0.5
+        /// units long, or fewer than 2 of them, are kept as the game points.
         /// </summary>
         public void Build()
         {
             int c = (int)(CurveLength(m_editpoints) / 0.5f);
-            m_points = new Vector3[c + 1];
-            for (int i = 0; i <= c; i++)
+            m_points = c > 0 ? new Vector3[c + 1] : GetPoints();
+            for (int i = 0; c > 0 && i <= c; i++)
             {
                 float t = (float)i / (float)c;
                 m_points[i] = Interp(t);

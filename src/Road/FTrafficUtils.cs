@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 namespace DALLERO.Traffic.Road {
     public class FTrafficUtils {
@@ -39,7 +40,7 @@ namespace DALLERO.Traffic.Road {
         public static string ConvertIntArryTOString(int[] temp) {
             string str = "[";
             for (int i = 0; i < temp.Length; i++) {
-                str += temp[i].ToString();
+                str += temp[i].ToString(CultureInfo.InvariantCulture);
                 if (i != temp.Length - 1)
                     str += ",";
             }
@@ -56,14 +57,14 @@ namespace DALLERO.Traffic.Road {
             string[] ss = temp.Split(',');
             int[] vector3s = new int[ss.Length];
             for (int i = 0; i < ss.Length; i++) {
-                vector3s[i] = int.Parse(ss[i]);
+                vector3s[i] = int.Parse(ss[i], CultureInfo.InvariantCulture);
             }
             return vector3s;
         }
         public static string ConvertVector3TOString(Vector3 temp) {
-            // The numbers are formatted with the current culture, and the parsers read them back
-            // with the same culture.
-            return "(" + temp.x + "," + temp.y + "," + temp.z + ")";
+            // The numbers are formatted in the invariant culture, and the parsers read them back
+            // in the same culture, so ',' only ever separates them.
+            return "(" + temp.x.ToString(CultureInfo.InvariantCulture) + "," + temp.y.ToString(CultureInfo.InvariantCulture) + "," + temp.z.ToString(CultureInfo.InvariantCulture) + ")";
         }
         /// <summary>
         /// Needs at least three comma-separated numbers. Any extra numbers are ignored.
@@ -73,14 +74,14 @@ namespace DALLERO.Traffic.Road {
             temp = temp.Replace(")", "");
             string[] ss = temp.Split(',');
             Vector3 vector3 = new Vector3() {
-                x = float.Parse(ss[0]),
-                y = float.Parse(ss[1]),
-                z = float.Parse(ss[2])
+                x = float.Parse(ss[0], CultureInfo.InvariantCulture),
+                y = float.Parse(ss[1], CultureInfo.InvariantCulture),
+                z = float.Parse(ss[2], CultureInfo.InvariantCulture)
             };
             return vector3;
         }
         public static string ConvertQuaternionTOString(Quaternion temp) {
-            return "(" + temp.x + "," + temp.y + "," + temp.z + "," + temp.w + ")";
+            return "(" + temp.x.ToString(CultureInfo.InvariantCulture) + "," + temp.y.ToString(CultureInfo.InvariantCulture) + "," + temp.z.ToString(CultureInfo.InvariantCulture) + "," + temp.w.ToString(CultureInfo.InvariantCulture) + ")";
         }
         /// <summary>
         /// Reads x, y, z, w in the order written by ConvertQuaternionTOString.
@@ -90,10 +91,10 @@ namespace DALLERO.Traffic.Road {
             temp = temp.Replace(")", "");
             string[] ss = temp.Split(',');
             Quaternion quaternion = new Quaternion() {
-                x = float.Parse(ss[0]),
-                y = float.Parse(ss[1]),
-                z = float.Parse(ss[2]),
-                w = float.Parse(ss[3]),
+                x = float.Parse(ss[0], CultureInfo.InvariantCulture),
+                y = float.Parse(ss[1], CultureInfo.InvariantCulture),
+                z = float.Parse(ss[2], CultureInfo.InvariantCulture),
+                w = float.Parse(ss[3], CultureInfo.InvariantCulture),
             };
             return quaternion;
         }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 namespace DALLERO.Traffic.Road
 {
@@ -17,7 +18,7 @@ namespace DALLERO.Traffic.Road
 		{
 			XmlElement element1=parent.OwnerDocument.CreateElement("instanceID");
 			parent.AppendChild(element1);
-			element1.InnerText=temp.instanceID.ToString();
+			element1.InnerText=temp.instanceID.ToString(CultureInfo.InvariantCulture);
 
 			XmlElement element2=parent.OwnerDocument.CreateElement("instanceName");
 			parent.AppendChild(element2);
@@ -34,7 +35,7 @@ namespace DALLERO.Traffic.Road
 			// int.Parse throws on a missing or non-numeric value, and a missing element makes
 			// element1 null, so a malformed file aborts the whole load here rather than yielding a
 			// default ID.
-			temp.Create(int.Parse(element1.InnerText));
+			temp.Create(int.Parse(element1.InnerText, CultureInfo.InvariantCulture));
 			XmlNode element2=parent.SelectSingleNode("instanceName");
 			temp.instanceName=element2.InnerText;
 		}
@@ -128,13 +129,13 @@ namespace DALLERO.Traffic.Road
 		public static void WriteFPedeConnectorTOXML(FPedeConnector temp, XmlElement parent)
 		{
 			XmlElement element1 = parent.OwnerDocument.CreateElement("index");
-			element1.InnerText = temp.index.ToString();
+			element1.InnerText = temp.index.ToString(CultureInfo.InvariantCulture);
 			parent.AppendChild(element1);
 			XmlElement element2 = parent.OwnerDocument.CreateElement("laneFrom");
-			element2.InnerText = temp.laneFromID.ToString();
+			element2.InnerText = temp.laneFromID.ToString(CultureInfo.InvariantCulture);
 			parent.AppendChild(element2);
 			XmlElement element3 = parent.OwnerDocument.CreateElement("laneTo");
-			element3.InnerText = temp.laneToID.ToString();
+			element3.InnerText = temp.laneToID.ToString(CultureInfo.InvariantCulture);
 			parent.AppendChild(element3);
 			
 			WriteFConnectorTOXML(temp, parent);
@@ -143,36 +144,35 @@ namespace DALLERO.Traffic.Road
 		public static void WriteFPedeConnectorByXML(FPedeConnector temp, XmlElement parent)
 		{
 			XmlNode element1 = parent.SelectSingleNode("index");
-			temp.index = int.Parse(element1.InnerText);
+			temp.index = int.Parse(element1.InnerText, CultureInfo.InvariantCulture);
 			XmlNode element2 = parent.SelectSingleNode("laneFrom");
-			temp.laneFromID = int.Parse(element2.InnerText);
+			temp.laneFromID = int.Parse(element2.InnerText, CultureInfo.InvariantCulture);
 			XmlNode element3 = parent.SelectSingleNode("laneTo");
-			temp.laneToID = int.Parse(element3.InnerText);
+			temp.laneToID = int.Parse(element3.InnerText, CultureInfo.InvariantCulture);
 			
 			WriteFConnectorByXML(temp, parent);
 		}
 		public static void WriteFVehicleConnectorTOXML(FVehicleConnector temp, XmlElement parent)
 		{
 			XmlElement element1 = parent.OwnerDocument.CreateElement("index");
-			element1.InnerText = temp.index.ToString();
+			element1.InnerText = temp.index.ToString(CultureInfo.InvariantCulture);
 			parent.AppendChild(element1);
 			XmlElement element2 = parent.OwnerDocument.CreateElement("laneFrom");
-			element2.InnerText = temp.laneFromID.ToString();
+			element2.InnerText = temp.laneFromID.ToString(CultureInfo.InvariantCulture);
 			parent.AppendChild(element2);
 			XmlElement element3 = parent.OwnerDocument.CreateElement("laneTo");
-			element3.InnerText = temp.laneToID.ToString();
+			element3.InnerText = temp.laneToID.ToString(CultureInfo.InvariantCulture);
 			parent.AppendChild(element3);
 			
 			XmlElement element4 = parent.OwnerDocument.CreateElement("turn");
 			// The enum is stored as its integer value, so reordering or renumbering TurnForward
 			// members changes the meaning of saved files.
-			element4.InnerText=((int)temp.turn).ToString();
+			element4.InnerText=((int)temp.turn).ToString(CultureInfo.InvariantCulture);
 			parent.AppendChild(element4);
 			XmlElement element5 = parent.OwnerDocument.CreateElement("angle");
-			// float.ToString and float.Parse both use the current culture, so a file written where
-			// the decimal separator is a comma and read where it is a period gives a wrong value
-			// or a parse failure; the same holds for width and the speeds.
-			element5.InnerText=temp.angle.ToString();
+			// Numbers are written and read in the invariant culture, so a file reads the same
+			// whatever the decimal separator of the machine; the same holds for width and the speeds.
+			element5.InnerText=temp.angle.ToString(CultureInfo.InvariantCulture);
 			parent.AppendChild(element5);
 			
 			WriteFConnectorTOXML(temp, parent);
@@ -182,18 +182,18 @@ namespace DALLERO.Traffic.Road
 		{
 
 			XmlNode element1 = parent.SelectSingleNode("index");
-			temp.index = int.Parse(element1.InnerText);
+			temp.index = int.Parse(element1.InnerText, CultureInfo.InvariantCulture);
 			XmlNode element2 = parent.SelectSingleNode("laneFrom");
-			temp.laneFromID = int.Parse(element2.InnerText);
+			temp.laneFromID = int.Parse(element2.InnerText, CultureInfo.InvariantCulture);
 			XmlNode element3 = parent.SelectSingleNode("laneTo");
-			temp.laneToID = int.Parse(element3.InnerText);
+			temp.laneToID = int.Parse(element3.InnerText, CultureInfo.InvariantCulture);
 			
 			XmlNode element4 = parent.SelectSingleNode("turn");
 			// Casting an int to an enum never fails, so a number with no matching TurnForward
 			// member loads without error.
-			temp.turn=(TurnForward)int.Parse(element4.InnerText);
+			temp.turn=(TurnForward)int.Parse(element4.InnerText, CultureInfo.InvariantCulture);
 			XmlNode element5 = parent.SelectSingleNode("angle");
-			temp.angle = float.Parse(element5.InnerText);
+			temp.angle = float.Parse(element5.InnerText, CultureInfo.InvariantCulture);
 			
 			WriteFConnectorByXML(temp, parent);
 		}
@@ -215,7 +215,7 @@ namespace DALLERO.Traffic.Road
 
 			XmlElement element1 = parent.OwnerDocument.CreateElement("index");
 			parent.AppendChild(element1);
-			element1.InnerText = temp.index.ToString();
+			element1.InnerText = temp.index.ToString(CultureInfo.InvariantCulture);
 			// Connector links are stored as ID lists, resolved by number when the network is
 			// rebuilt, not as object references.
 			XmlElement element2 = parent.OwnerDocument.CreateElement("PrevConnectorID");
@@ -230,7 +230,7 @@ namespace DALLERO.Traffic.Road
 		public static void WriteFPedeLaneByXML(FPedeLane temp, XmlElement parent)
 		{
 			XmlNode element1 = parent.SelectSingleNode("index");
-			temp.index = int.Parse(element1.InnerText);
+			temp.index = int.Parse(element1.InnerText, CultureInfo.InvariantCulture);
 			XmlNode element2 = parent.SelectSingleNode("PrevConnectorID");
 			temp.prevConnectorsID = FTrafficUtils.ConvertStringTOIntArray(element2.InnerText);
 			XmlNode element3 = parent.SelectSingleNode("NextConnectorID");
@@ -244,12 +244,12 @@ namespace DALLERO.Traffic.Road
 			
 			XmlElement element1 = parent.OwnerDocument.CreateElement("index");
 			parent.AppendChild(element1);
-			element1.InnerText = temp.index.ToString();
+			element1.InnerText = temp.index.ToString(CultureInfo.InvariantCulture);
 			// The tag is lowercase width while the property is Width; the reader must use the same
 			// lowercase tag.
 			XmlElement element2 = parent.OwnerDocument.CreateElement("width");
 			parent.AppendChild(element2);
-			element2.InnerText=temp.Width.ToString();
+			element2.InnerText=temp.Width.ToString(CultureInfo.InvariantCulture);
 			XmlElement element3 = parent.OwnerDocument.CreateElement("PrevConnectorID");
 			parent.AppendChild(element3);
 			element3.InnerText=FTrafficUtils.ConvertIntArryTOString(temp.prevConnectorsID);
@@ -259,16 +259,16 @@ namespace DALLERO.Traffic.Road
 			// Neighbouring lanes are single IDs, unlike the prev/next connector lists.
 			XmlElement element5 = parent.OwnerDocument.CreateElement("LaneLeftID");
 			parent.AppendChild(element5);
-			element5.InnerText=temp.laneLeftID.ToString();
+			element5.InnerText=temp.laneLeftID.ToString(CultureInfo.InvariantCulture);
 			XmlElement element6 = parent.OwnerDocument.CreateElement("LaneRightID");
 			parent.AppendChild(element6);
-			element6.InnerText=temp.laneRightID.ToString();
+			element6.InnerText=temp.laneRightID.ToString(CultureInfo.InvariantCulture);
 			XmlElement element7 = parent.OwnerDocument.CreateElement("MinSpeed");
 			parent.AppendChild(element7);
-			element7.InnerText=temp.minSpeed.ToString();
+			element7.InnerText=temp.minSpeed.ToString(CultureInfo.InvariantCulture);
 			XmlElement element8 = parent.OwnerDocument.CreateElement("MaxSpeed");
 			parent.AppendChild(element8);
-			element8.InnerText=temp.maxSpeed.ToString();
+			element8.InnerText=temp.maxSpeed.ToString(CultureInfo.InvariantCulture);
 			
 			WriteFLaneTOXML(temp, parent);
 		}
@@ -276,21 +276,21 @@ namespace DALLERO.Traffic.Road
 		{
 			
 			XmlNode element1 = parent.SelectSingleNode("index");
-			temp.index = int.Parse(element1.InnerText);
+			temp.index = int.Parse(element1.InnerText, CultureInfo.InvariantCulture);
 			XmlNode element2 = parent.SelectSingleNode("width");
-			temp.Width = float.Parse(element2.InnerText);
+			temp.Width = float.Parse(element2.InnerText, CultureInfo.InvariantCulture);
 			XmlNode element3 = parent.SelectSingleNode("PrevConnectorID");
 			temp.prevConnectorsID = FTrafficUtils.ConvertStringTOIntArray(element3.InnerText);
 			XmlNode element4 = parent.SelectSingleNode("NextConnectorID");
 			temp.nextConnectorsID = FTrafficUtils.ConvertStringTOIntArray(element4.InnerText);
 			XmlNode element5 = parent.SelectSingleNode("LaneLeftID");
-			temp.laneLeftID = int.Parse(element5.InnerText);
+			temp.laneLeftID = int.Parse(element5.InnerText, CultureInfo.InvariantCulture);
 			XmlNode element6 = parent.SelectSingleNode("LaneRightID");
-			temp.laneRightID = int.Parse(element6.InnerText);
+			temp.laneRightID = int.Parse(element6.InnerText, CultureInfo.InvariantCulture);
 			XmlNode element7 = parent.SelectSingleNode("MinSpeed");
-			temp.minSpeed = float.Parse(element7.InnerText);
+			temp.minSpeed = float.Parse(element7.InnerText, CultureInfo.InvariantCulture);
 			XmlNode element8 = parent.SelectSingleNode("MaxSpeed");
-			temp.maxSpeed = float.Parse(element8.InnerText);
+			temp.maxSpeed = float.Parse(element8.InnerText, CultureInfo.InvariantCulture);
 			
 			WriteFLaneByXML(temp, parent);
 		}
@@ -303,7 +303,7 @@ namespace DALLERO.Traffic.Road
 		{
 			XmlElement element1=parent.OwnerDocument.CreateElement("laneInstanceID");
 			parent.AppendChild(element1);
-			element1.InnerText=temp.laneInstanceID.ToString();
+			element1.InnerText=temp.laneInstanceID.ToString(CultureInfo.InvariantCulture);
 			XmlElement element2=parent.OwnerDocument.CreateElement("Position");
 			parent.AppendChild(element2);
 			element2.InnerText= FTrafficUtils.ConvertVector3TOString(temp.position);
@@ -319,7 +319,7 @@ namespace DALLERO.Traffic.Road
 		public static void WriteFEntryByXML(FEntry temp, XmlElement parent)
 		{
 			XmlNode element1=parent.SelectSingleNode("laneInstanceID");
-			temp.laneInstanceID=int.Parse(element1.InnerText);
+			temp.laneInstanceID=int.Parse(element1.InnerText, CultureInfo.InvariantCulture);
 			XmlNode element2=parent.SelectSingleNode("Position");
 			temp.position = FTrafficUtils.ConvertStringTOVector3(element2.InnerText);
 			XmlNode element3=parent.SelectSingleNode("Quaternion");
