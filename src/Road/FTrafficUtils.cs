@@ -64,7 +64,7 @@ namespace DALLERO.Traffic.Road {
         public static string ConvertVector3TOString(Vector3 temp) {
             // The numbers are formatted in the invariant culture, and the parsers read them back
             // in the same culture, so ',' only ever separates them.
-            return "(" + temp.x.ToString(CultureInfo.InvariantCulture) + "," + temp.y.ToString(CultureInfo.InvariantCulture) + "," + temp.z.ToString(CultureInfo.InvariantCulture) + ")";
+            return string.Format(CultureInfo.InvariantCulture, "({0},{1},{2})", temp.x, temp.y, temp.z);
         }
         /// <summary>
         /// Needs at least three comma-separated numbers. Any extra numbers are ignored.
@@ -81,7 +81,7 @@ namespace DALLERO.Traffic.Road {
             return vector3;
         }
         public static string ConvertQuaternionTOString(Quaternion temp) {
-            return "(" + temp.x.ToString(CultureInfo.InvariantCulture) + "," + temp.y.ToString(CultureInfo.InvariantCulture) + "," + temp.z.ToString(CultureInfo.InvariantCulture) + "," + temp.w.ToString(CultureInfo.InvariantCulture) + ")";
+            return string.Format(CultureInfo.InvariantCulture, "({0},{1},{2},{3})", temp.x, temp.y, temp.z, temp.w);
         }
         /// <summary>
         /// Reads x, y, z, w in the order written by ConvertQuaternionTOString.
