@@ -220,10 +220,8 @@ namespace DALLERO.Traffic
                                 else
                                 {
                                     //判断，两者是否是面对面走
-                                    AIStagnation thisStagnation = pathSt;
-                                    AIStagnation prevStagnation = prevSt;
-                                    float distance_1 = (prevStagnation.simultate.road as FPathLine).GetDistance(thisStagnation.simultate.simulateState.position);
-                                    float distance_2 = (thisStagnation.simultate.road as FPathLine).GetDistance(prevStagnation.simultate.simulateState.position);
+                                    float distance_1 = (prevSt.simultate.road as FPathLine).GetDistance(pathSt.simultate.simulateState.position);
+                                    float distance_2 = (pathSt.simultate.road as FPathLine).GetDistance(prevSt.simultate.simulateState.position);
                                     // On unrelated paths, the walker that lies farther from the
                                     // other's path waits. The one already nearer the crossing goes
                                     // first.

@@ -307,8 +307,8 @@ namespace DALLERO.Traffic
                 path = road as FIPathLine;
                 // Every frame the car claims its own spot on its road. LateUpdate relies on this
                 // entry when it compares its index with others.
-                AIStagnation han = new AIStagnation(road, simulateIndex, this, simulateVehicleState.position, pathPosition, pathDistance);
-                path.AddStagnation(han);
+                AIStagnation ownStagnation = new AIStagnation(road, simulateIndex, this, simulateVehicleState.position, pathPosition, pathDistance);
+                path.AddStagnation(ownStagnation);
 
                  
                 FIPathLine[] nears = path.nearPath;
@@ -479,8 +479,8 @@ namespace DALLERO.Traffic
                 // blocks nobody.
                 if (pathDistance < 5)
                 {
-                    AIStagnation han = new AIStagnation(road, simulateIndex, this, simulateVehicleState.position, pathPosition, pathDistance);
-                    path.AddStagnation(han);
+                    AIStagnation ownStagnation = new AIStagnation(road, simulateIndex, this, simulateVehicleState.position, pathPosition, pathDistance);
+                    path.AddStagnation(ownStagnation);
                 }
 
                 float lenght = simulateState.velocity.magnitude * simulateState.velocity.magnitude / 20;
@@ -552,15 +552,14 @@ namespace DALLERO.Traffic
                 // right ones the right. A straight connector clears both.
                 if (m_nextRoad != null)
                 {
-                    FIPathLine last = m_nextRoad as FIPathLine;
                     if (road is FIVehicleLane)
                     {
                         FIVehicleLane _road = road as FIVehicleLane;
-                        FIVehicleConnector _lastRoad = last as FIVehicleConnector;
+                        FIVehicleConnector _nextRoad = m_nextRoad as FIVehicleConnector;
                         if (_road.spline.pointCountGame - simulateIndex < 60)
                         {
-                            simulateVehicleState.leftSingle = _lastRoad.turn == TurnForward.leftTurn || _lastRoad.turn == TurnForward.leftBack ? 4 : 0;
-                            simulateVehicleState.rightSingle = _lastRoad.turn == TurnForward.rightTurn || _lastRoad.turn == TurnForward.rightBack ? 4 : 0;
+                            simulateVehicleState.leftSingle = _nextRoad.turn == TurnForward.leftTurn || _nextRoad.turn == TurnForward.leftBack ? 4 : 0;
+                            simulateVehicleState.rightSingle = _nextRoad.turn == TurnForward.rightTurn || _nextRoad.turn == TurnForward.rightBack ? 4 : 0;
                         }
                     }
                 }

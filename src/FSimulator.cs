@@ -87,19 +87,16 @@ namespace DALLERO.Traffic {
             {
                 if (m_simulatePedeIndex.ContainsKey(pede))
                 {
-                    FSimulatePede m_simulatePede;
-                    m_simulatePede = m_simulatePedeIndex[pede];
-                    m_simulatePede.ResetPosition(position);
+                    m_simulatePedeIndex[pede].ResetPosition(position);
                 }
                 else
                 {
-                    FSimulatePede m_simulatePede;
                     // ResetSimulate binds the pedestrian before ResetPosition places it, and both
                     // run before it is added to the index.
-                    m_simulatePede = new FSimulatePede(graphData);
-                    m_simulatePede.ResetSimulate(pede);
-                    m_simulatePede.ResetPosition(position);
-                    m_simulatePedeIndex.Add(pede, m_simulatePede);
+                    FSimulatePede sim = new FSimulatePede(graphData);
+                    sim.ResetSimulate(pede);
+                    sim.ResetPosition(position);
+                    m_simulatePedeIndex.Add(pede, sim);
                 }
             }
         }
@@ -137,9 +134,9 @@ namespace DALLERO.Traffic {
         /// 获取相对行人情况
         /// </summary>
         public FIPede GetPrevPede(FIPede pede) {
-            FSimulatePede m_simulatePede = GetSimulatePede(pede);
-            if (m_simulatePede != null)
-                return m_simulatePede.GetPrevPede();
+            FSimulatePede sim = GetSimulatePede(pede);
+            if (sim != null)
+                return sim.GetPrevPede();
             else
                 return null;
         }
@@ -148,9 +145,9 @@ namespace DALLERO.Traffic {
         /// 获取相对行人情况
         /// </summary>
         public FIPede GetNextPede(FIPede pede) {
-            FSimulatePede m_simulatePede = GetSimulatePede(pede);
-            if (m_simulatePede != null)
-                return m_simulatePede.GetNextPede();
+            FSimulatePede sim = GetSimulatePede(pede);
+            if (sim != null)
+                return sim.GetNextPede();
             else
                 return null;
         }
@@ -159,9 +156,9 @@ namespace DALLERO.Traffic {
         /// 获取行人状态
         /// </summary>
         public PedeState GetPedeState(FIPede pede) {
-            FSimulatePede m_simulatePede = GetSimulatePede(pede);
-            if (m_simulatePede != null)
-                return m_simulatePede.simulatePedeState;
+            FSimulatePede sim = GetSimulatePede(pede);
+            if (sim != null)
+                return sim.simulatePedeState;
             else
                 return null;
         }
@@ -207,17 +204,14 @@ namespace DALLERO.Traffic {
 
             if (m_simulateVehicleIndex.Count <= MAX_VEHICLES) {
                 if (m_simulateVehicleIndex.ContainsKey(vehicle)) {
-                    FSimulateVehicle m_simulateVehicle;
-                    m_simulateVehicle = m_simulateVehicleIndex[vehicle];
-                    m_simulateVehicle.ResetPosition(position);
+                    m_simulateVehicleIndex[vehicle].ResetPosition(position);
                 } else {
-                    FSimulateVehicle m_simulateVehicle;
                     // ResetSimulate binds the vehicle before ResetPosition places it, and both run
                     // before it is added to the index.
-                    m_simulateVehicle= new FSimulateVehicle(graphData);                    
-                    m_simulateVehicle.ResetSimulate(vehicle);
-                    m_simulateVehicle.ResetPosition(position);
-                    m_simulateVehicleIndex.Add(vehicle, m_simulateVehicle);
+                    FSimulateVehicle sim = new FSimulateVehicle(graphData);
+                    sim.ResetSimulate(vehicle);
+                    sim.ResetPosition(position);
+                    m_simulateVehicleIndex.Add(vehicle, sim);
                 }
             }
         }
@@ -254,9 +248,9 @@ namespace DALLERO.Traffic {
         /// 获取相对车辆情况
         /// </summary>
         public FIVehicle GetPrevVehicle(FIVehicle vehicle) {
-            FSimulateVehicle m_simulateVehicle = GetSimulateVehicle(vehicle);
-            if (m_simulateVehicle != null)
-                return m_simulateVehicle.GetPrevVehicle();
+            FSimulateVehicle sim = GetSimulateVehicle(vehicle);
+            if (sim != null)
+                return sim.GetPrevVehicle();
             else
                 return null;
         }
@@ -265,9 +259,9 @@ namespace DALLERO.Traffic {
         /// 获取相对车辆情况
         /// </summary>
         public FIVehicle GetNextVehicle(FIVehicle vehicle) {
-            FSimulateVehicle m_simulateVehicle = GetSimulateVehicle(vehicle);
-            if (m_simulateVehicle != null)
-                return m_simulateVehicle.GetNextVehicle();
+            FSimulateVehicle sim = GetSimulateVehicle(vehicle);
+            if (sim != null)
+                return sim.GetNextVehicle();
             else
                 return null;
         }
@@ -276,9 +270,9 @@ namespace DALLERO.Traffic {
         /// 获取车辆状态
         /// </summary>
         public VehicleState GetVehicleState(FIVehicle vehicle) {
-            FSimulateVehicle m_simulateVehicle = GetSimulateVehicle(vehicle);
-            if (m_simulateVehicle != null)
-                return m_simulateVehicle.simulateVehicleState;
+            FSimulateVehicle sim = GetSimulateVehicle(vehicle);
+            if (sim != null)
+                return sim.simulateVehicleState;
             else
                 return null;
         }
@@ -385,41 +379,29 @@ namespace DALLERO.Traffic {
             // before any LateUpdate. The keys are copied into a new list so the dictionaries are
             // not enumerated directly while agents run.
             foreach (FIPede pede in new List<FIPede>(m_simulatePedeIndex.Keys)) {
-                FSimulatePede m_simulatePede;
-                m_simulatePede = m_simulatePedeIndex[pede];
-                m_simulatePede.BeforeUpdate();
+                m_simulatePedeIndex[pede].BeforeUpdate();
             }
 
             foreach (FIVehicle vehicle in new List<FIVehicle>(m_simulateVehicleIndex.Keys)) {
-                FSimulateVehicle m_simulateVehicle;
-                m_simulateVehicle = m_simulateVehicleIndex[vehicle];
-                m_simulateVehicle.BeforeUpdate();
+                m_simulateVehicleIndex[vehicle].BeforeUpdate();
             }
             #endregion
             #region Update
             foreach (FIPede pede in new List<FIPede>(m_simulatePedeIndex.Keys)) {
-                FSimulatePede m_simulatePede;
-                m_simulatePede = m_simulatePedeIndex[pede];
-                m_simulatePede.Update();
+                m_simulatePedeIndex[pede].Update();
             }
 
             foreach (FIVehicle vehicle in new List<FIVehicle>(m_simulateVehicleIndex.Keys)) {
-                FSimulateVehicle m_simulateVehicle;
-                m_simulateVehicle = m_simulateVehicleIndex[vehicle];
-                m_simulateVehicle.Update();
+                m_simulateVehicleIndex[vehicle].Update();
             }
             #endregion
             #region LateUpdate
             foreach (FIPede pede in new List<FIPede>(m_simulatePedeIndex.Keys)) {
-                FSimulatePede m_simulatePede;
-                m_simulatePede = m_simulatePedeIndex[pede];
-                m_simulatePede.LateUpdate();
+                m_simulatePedeIndex[pede].LateUpdate();
             }
 
             foreach (FIVehicle vehicle in new List<FIVehicle>(m_simulateVehicleIndex.Keys)) {
-                FSimulateVehicle m_simulateVehicle;
-                m_simulateVehicle = m_simulateVehicleIndex[vehicle];
-                m_simulateVehicle.LateUpdate();
+                m_simulateVehicleIndex[vehicle].LateUpdate();
             }
             #endregion
 
@@ -438,7 +420,7 @@ namespace DALLERO.Traffic {
             foreach (FSimulatePede sim in m_simulatePedeIndex.Values) {
                 if (sim.simulateState.isControl && !(sim.pathDistance < 3))
                     continue;
-                Gizmos.DrawSphere(sim.pathPosition, (0.3f));
+                Gizmos.DrawSphere(sim.pathPosition, 0.3f);
             }
 
             foreach (FSimulateVehicle sim in m_simulateVehicleIndex.Values) {
@@ -461,7 +443,7 @@ namespace DALLERO.Traffic {
                 Gizmos.color = Color.blue;
                 // A zero vector means there is no intersection ahead, so nothing is drawn for it.
                 if (sim.frontIntersection != Vector3.zero)
-                    Gizmos.DrawSphere(sim.frontIntersection, (0.3f));
+                    Gizmos.DrawSphere(sim.frontIntersection, 0.3f);
 
 
                 // A 100-unit line along the vehicle's forward direction.
