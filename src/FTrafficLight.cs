@@ -376,7 +376,7 @@ namespace DALLERO.Traffic
 			if (isControl)
 				return;
 				
-			var prevCostume = m_currentStage;
+			var prevStage = m_currentStage;
 
 			foreach (var stage in m_stages) {				
 				if (stage.currentTime <= 1) {
@@ -397,8 +397,8 @@ namespace DALLERO.Traffic
 				connector.trafficSelect = !activeStage.allowTransit;
 			}
 			
-			if (prevCostume != m_currentStage) {
-				foreach (var lamp in prevCostume.lamps) {
+			if (prevStage != m_currentStage) {
+				foreach (var lamp in prevStage.lamps) {
 					lamp.SetActive (false);
 				}
 				foreach (var lamp in m_currentStage.lamps) {
