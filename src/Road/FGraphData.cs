@@ -340,7 +340,7 @@ namespace DALLERO.Traffic.Road
 				}
 				// This nested pass fills progress from 0.2 to 0.5; with 10 objects, i = 5 reports
 				// 0.2 + 0.5 * 0.3 = 0.35.
-				buildProgress.progress = 0.2f + (float)i / (float)m_id2ObjectMap.Count * 0.30f;
+				buildProgress.progress = 0.2f + (float)i / m_id2ObjectMap.Count * 0.30f;
 			}
 
 			//create pede entry
@@ -587,21 +587,20 @@ namespace DALLERO.Traffic.Road
 		}
 
 		/// <summary>
-		/// Clears the per-frame stagnation list on every lane and connector. Every lane and
-		/// connector is assumed to be an FPathLine.
+		/// Clears the per-frame stagnation list on every lane and connector.
 		/// </summary>
 		public void Update() {
-			foreach(FIPedeLane lane in m_pedeLanes) {
-				(lane as FPathLine).m_stagnations.Clear();
+			foreach(FPedeLane lane in m_pedeLanes) {
+				lane.m_stagnations.Clear();
 			}
-			foreach(FIPedeConnector lane in m_pedeConnectors) {
-				(lane as FPathLine).m_stagnations.Clear();
+			foreach(FPedeConnector lane in m_pedeConnectors) {
+				lane.m_stagnations.Clear();
 			}
-			foreach(FIVehicleLane lane in m_vehicleLanes) {
-				(lane as FPathLine).m_stagnations.Clear();
+			foreach(FVehicleLane lane in m_vehicleLanes) {
+				lane.m_stagnations.Clear();
 			}
-			foreach(FIVehicleConnector lane in m_vehicleConnectors) {
-				(lane as FPathLine).m_stagnations.Clear();
+			foreach(FVehicleConnector lane in m_vehicleConnectors) {
+				lane.m_stagnations.Clear();
 			}
 		}
 		#endregion

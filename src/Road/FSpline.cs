@@ -187,7 +187,7 @@ namespace DALLERO.Traffic.Road
             m_points = c > 0 ? new Vector3[c + 1] : GetPoints();
             for (int i = 0; c > 0 && i <= c; i++)
             {
-                float t = (float)i / (float)c;
+                float t = (float)i / c;
                 m_points[i] = Interp(t);
             }
             CalcLength();
@@ -322,8 +322,8 @@ namespace DALLERO.Traffic.Road
             // Moves 0.2 units further back, then returns the two points halfway from that centre
             // toward each side.
             v2 = pts[2] + (pts[2] - pts[0]).normalized * 0.2f;
-            Vector3 aL = v2 + (pts[1] - pts[2]) * 0.5f * 1f;
-            Vector3 aR = v2 + (pts[3] - pts[2]) * 0.5f * 1f;
+            Vector3 aL = v2 + (pts[1] - pts[2]) * 0.5f;
+            Vector3 aR = v2 + (pts[3] - pts[2]) * 0.5f;
 
             return new Vector3[] { aL, aR };
         }

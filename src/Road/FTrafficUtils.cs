@@ -55,11 +55,11 @@ namespace DALLERO.Traffic.Road {
             temp = temp.Replace("]", "");
             if (temp == "") return new int[] { };
             string[] ss = temp.Split(',');
-            int[] vector3s = new int[ss.Length];
+            int[] ints = new int[ss.Length];
             for (int i = 0; i < ss.Length; i++) {
-                vector3s[i] = int.Parse(ss[i], CultureInfo.InvariantCulture);
+                ints[i] = int.Parse(ss[i], CultureInfo.InvariantCulture);
             }
-            return vector3s;
+            return ints;
         }
         public static string ConvertVector3TOString(Vector3 temp) {
             // The numbers are formatted in the invariant culture, and the parsers read them back
