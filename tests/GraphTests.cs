@@ -13,7 +13,7 @@ using static Example.Scene;
 namespace Traffic.Tests
 {
     /// <summary>
-    /// Jobs 1 to 8: the road graph, reached as the game reaches it, through the holder asset.
+    /// The road graph, reached as the game reaches it, through the holder asset.
     /// </summary>
     public class GraphTests
     {

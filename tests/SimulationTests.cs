@@ -11,7 +11,7 @@ using static Example.Scene;
 namespace Traffic.Tests
 {
     /// <summary>
-    /// Jobs 9 to 16: the components joined as the example joins them, with its cars and walkers.
+    /// The components joined as the example joins them, with its cars and walkers.
     /// </summary>
     public class SimulationTests
     {

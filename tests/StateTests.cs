@@ -5,7 +5,7 @@ using Xunit;
 namespace Traffic.Tests
 {
     /// <summary>
-    /// Job 16: an agent copies the simulator's result into its own state.
+    /// An agent copies the simulator's result into its own state.
     /// </summary>
     public class StateTests
     {
